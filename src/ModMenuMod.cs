@@ -11,6 +11,8 @@ using System.IO;
 using MelonLoader;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(MimesisModMenu.ModMenuMod), MimesisModMenu.BuildInfo.Name, MimesisModMenu.BuildInfo.Version, MimesisModMenu.BuildInfo.Author)]
+
 namespace MimesisModMenu
 {
     /// <summary>
