@@ -98,11 +98,12 @@ namespace MimesisModMenu
         internal static int Save()
         {
             int n = 0;
-            foreach (var item in Categories.SelectMany(c => c.Items))
+            foreach (var item in Categories.SelectMany(c => c.Items).Where(i => i.Edited))
             {
-                if (item.Edited) { item.Entry.BoxedValue = item.Pending; n++; }
-                Set(item, item.Entry.BoxedValue);
+                item.Entry.BoxedValue = item.Pending;
+                n++;
             }
+            Discard();
             MelonPreferences.Save();
             return n;
         }

@@ -55,31 +55,29 @@ namespace MelonLoader
             return cat;
         }
 
-        /// <summary>The saved text of "Category.Entry", read from the file once.</summary>
-        internal static string Saved(string key)
+        /// <summary>The saved text of each "Category.Entry", read from the file once.</summary>
+        internal static Dictionary<string, string> Saved => _saved ??= Load();
+
+        private static Dictionary<string, string> Load()
         {
-            if (_saved == null)
-            {
-                _saved = new Dictionary<string, string>();
-                string cat = "";
-                if (File.Exists(FilePath))
-                    foreach (var line in File.ReadAllLines(FilePath))
+            var saved = new Dictionary<string, string>();
+            string cat = "";
+            if (File.Exists(FilePath))
+                foreach (var line in File.ReadAllLines(FilePath))
+                {
+                    if (line.StartsWith("[") && line.EndsWith("]")) cat = line.Substring(1, line.Length - 2);
+                    else if (line.Contains(" = "))
                     {
-                        if (line.StartsWith("[") && line.EndsWith("]")) cat = line.Substring(1, line.Length - 2);
-                        else if (line.Contains(" = "))
-                        {
-                            int i = line.IndexOf(" = ", StringComparison.Ordinal);
-                            _saved[cat + "." + line.Substring(0, i)] = line.Substring(i + 3);
-                        }
+                        int i = line.IndexOf(" = ", StringComparison.Ordinal);
+                        saved[cat + "." + line.Substring(0, i)] = line.Substring(i + 3);
                     }
-            }
-            return _saved.TryGetValue(key, out var v) ? v : null;
+                }
+            return saved;
         }
 
         public static void Save()
         {
             var lines = new List<string>();
-            Saved("");
             foreach (var cat in Categories)
             {
                 lines.Add("[" + cat.Identifier + "]");
@@ -87,7 +85,7 @@ namespace MelonLoader
                 {
                     string text = Convert.ToString(e.BoxedValue, CultureInfo.InvariantCulture);
                     lines.Add(e.Identifier + " = " + text);
-                    _saved[cat.Identifier + "." + e.Identifier] = text;
+                    Saved[cat.Identifier + "." + e.Identifier] = text;
                 }
             }
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
@@ -114,8 +112,7 @@ namespace MelonLoader
                 Identifier = identifier, DisplayName = display_name ?? identifier, Description = description,
                 DefaultValue = default_value, Value = default_value
             };
-            string saved = MelonPreferences.Saved(Identifier + "." + identifier);
-            if (saved != null)
+            if (MelonPreferences.Saved.TryGetValue(Identifier + "." + identifier, out var saved))
                 try
                 {
                     entry.Value = typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), saved)
