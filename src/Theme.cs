@@ -93,8 +93,7 @@ namespace MimesisModMenu
             Font = LoadFont(15);
             if (Font == null)
             {
-                var s = GUI.skin != null ? GUI.skin.font : null;
-                Font = s;   // 兜底：皮肤字体可能仅含 ASCII
+                Font = GUI.skin != null ? GUI.skin.font : null;   // 兜底：皮肤字体可能仅含 ASCII
             }
 
             Title        = Make(18, Text, FontStyle.Bold, TextAnchor.MiddleLeft);
@@ -124,13 +123,12 @@ namespace MimesisModMenu
             Window.hover.background = null;
             Window.active.background = null;
 
-            // pri is the same object as BtnPrimary, while the three Tint results are separate
-            // copies, so a later change to pri alters BtnPrimary only.
-            var pri = Make(14, Text, FontStyle.Normal, TextAnchor.MiddleCenter);
-            BtnPrimary    = pri;
-            BtnPrimaryDim = Tint(pri, TextFaint);
-            BtnDanger     = Tint(pri, Color.white);
-            BtnDangerDim  = Tint(pri, TextFaint);
+            // The three Tint results are separate copies, so a later change to BtnPrimary alters
+            // BtnPrimary only.
+            BtnPrimary    = Make(14, Text, FontStyle.Normal, TextAnchor.MiddleCenter);
+            BtnPrimaryDim = Tint(BtnPrimary, TextFaint);
+            BtnDanger     = Tint(BtnPrimary, Color.white);
+            BtnDangerDim  = Tint(BtnPrimary, TextFaint);
 
             BtnGhost      = Make(14, TextDim, FontStyle.Normal, TextAnchor.MiddleCenter);
             BtnGhostHover = Tint(BtnGhost, Text);
