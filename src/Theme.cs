@@ -244,7 +244,7 @@ namespace MimesisModMenu
             var prev = GUI.color;
             // The shadow is drawn first, offset by one pixel, with GUI.color at 55% black; the
             // text color is multiplied by it, so the shadow is black whatever the style's color.
-            GUI.color = new Color(0f, 0f, 0f, 0.55f);
+            GUI.color = Dim;
             GUI.Label(new Rect(r.x + 1, r.y + 1, r.width, r.height), text, style);
             GUI.color = prev;
             GUI.Label(r, text, style);
