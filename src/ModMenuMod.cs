@@ -158,7 +158,7 @@ namespace MimesisModMenu
         private void RunSelfTest()
         {
             // With the flag, the first shot is taken 22 s after init, the menu opens 2 s later,
-            // the second shot follows 3 s after that, and Quit is called 3 s later, about 28 s in
+            // the second shot follows 3 s after that, and Quit is called 3 s later, about 30 s in
             // total.
             if (_selfTestStage == 0 && Time.realtimeSinceStartup >= _selfTestAt)
             {
