@@ -7,7 +7,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using MelonLoader;
 using UnityEngine;
 
 namespace MimesisModMenu
@@ -22,7 +21,6 @@ namespace MimesisModMenu
         private static int _selected;
         private static Vector2 _scroll;
         private static bool _warmed;
-        private static KeyCode _hotkey = KeyCode.F9;
 
         /// <summary>Enumerates the settings, then shows the menu.</summary>
         internal static void Open()
@@ -38,16 +36,8 @@ namespace MimesisModMenu
             else Open();
         }
 
-        /// <summary>The MenuKey entry parsed as ModMenuMod parses it; an unknown name keeps the last key.</summary>
-        private static KeyCode Hotkey()
-        {
-            var cat = MelonPreferences.Categories.Find(c => c.Identifier == "MimesisModMenu");
-            string name = cat?.Entries.Find(e => e.Identifier == "MenuKey")?.BoxedValue as string;
-            if (!string.IsNullOrEmpty(name) && Enum.TryParse(name, true, out KeyCode k)) _hotkey = k;
-            return _hotkey;
-        }
-
-        internal static void Draw()
+        /// <summary>hotkey is the key ModMenuMod parsed from its MenuKey entry.</summary>
+        internal static void Draw(KeyCode hotkey)
         {
             Theme.Ensure();
             MainMenuInjector.Draw();
@@ -55,7 +45,6 @@ namespace MimesisModMenu
 
             // Not while a text field has focus, and not in the frame in which OnUpdate opened it.
             var ev = Event.current;
-            var hotkey = Hotkey();
             if (ev != null && ev.type == EventType.KeyDown && GUIUtility.keyboardControl == 0
                 && Time.frameCount != _openedFrame && (ev.keyCode == KeyCode.Escape || ev.keyCode == hotkey))
             {

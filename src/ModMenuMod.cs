@@ -146,7 +146,7 @@ namespace MimesisModMenu
                 ev.Use();
             }
 
-            try { MenuUI.Draw(); }
+            try { MenuUI.Draw(_hotkey); }
             catch (Exception ex)
             {
                 Log.Error("绘制菜单异常: " + ex);
